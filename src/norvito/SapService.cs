@@ -288,7 +288,7 @@ namespace norvito
                 function.Invoke(destination);
 
                 // Process results
-                IRfcTable poItemsTable = function.GetTable("POITEMS");
+                IRfcTable poItemsTable = function.GetTable("PO_ITEMS");
 
                 foreach (IRfcStructure item in poItemsTable)
                 {
