@@ -171,11 +171,10 @@ namespace norvito
                         string deliveryDate = schedules.GetString("DELIV_DATE");
 
                         string formattedDate = deliveryDate;
-                        // ParseExact throws on any non-empty value that is not yyyyMMdd, unlike
-                        // the TryParseExact used elsewhere; the exception is not caught here.
-                        if (!string.IsNullOrEmpty(deliveryDate))
+                        // A date that is not yyyyMMdd, such as a blank 00000000, prints as SAP gave it.
+                        if (DateTime.TryParseExact(deliveryDate, "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out var parsedDate))
                         {
-                            formattedDate = DateTime.ParseExact(deliveryDate, "yyyyMMdd", null).ToString("dd/MM/yyyy");
+                            formattedDate = parsedDate.ToString("dd/MM/yyyy");
                         }
 
                         Console.WriteLine($"Ligne {itemNo} - Article {material} - Qté {qty} - Date livraison {formattedDate}{Environment.NewLine}");

@@ -86,7 +86,7 @@ public class SapServiceTests
     }
 
     [Fact]
-    public void AfficherLignesCommandePrintsEachScheduleUnderItsItem()
+    public void AfficherLignesCommandePrintsEachScheduleUnderItsItemAndBlankDatesRaw()
     {
         string[] lines = Output(() => SapService.AfficherLignesCommande(SampleOrder))
             .Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
@@ -97,6 +97,7 @@ public class SapServiceTests
             "Ligne 00010 - Article MAT-100 - Qté 100.000 - Date livraison 01/04/2024",
             "Ligne 00020 - Article mat-200 - Qté 500.000 - Date livraison 10/04/2024",
         }, lines);
+        Assert.EndsWith("Qté 40.000 - Date livraison 00000000", Output(() => SapService.AfficherLignesCommande("4500000002")).Trim());
     }
 
     [Fact]
