@@ -441,14 +441,12 @@ namespace norvito
             // Itération à travers les postes d'achat et création d'objets PoItem
             foreach (IRfcStructure item in itemTable)
             {
-                PoItem poItem = new PoItem
+                poItems.Add(new PoItem
                 {
                     ItemNumber = item.GetString("PO_ITEM"),
                     MaterialNumber = item.GetString("MATERIAL"),
                     Description = item.GetString("SHORT_TEXT")
-                };
-
-                poItems.Add(poItem);
+                });
             }
 
             return poItems;
